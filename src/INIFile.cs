@@ -100,9 +100,10 @@ namespace lorrevia.com.Bridge.Common
             {
                 vText.Append(vPair.Key).Append('=').Append(vPair.Value).Append(Environment.NewLine);
             }
+            string vNewText = vText.ToString();
             Directory.CreateDirectory(m_FolderPath);
-            File.WriteAllText(this.FilePath, vText.ToString(), new UTF8Encoding(false));
-            m_LastText = vText.ToString();
+            File.WriteAllText(this.FilePath, vNewText, new UTF8Encoding(false));
+            m_LastText = vNewText;
         }
     }
 
