@@ -202,8 +202,7 @@ namespace lorrevia.com.Bridge.Common
             m_ServiceStartTime = m_INIFile[c_ServiceStartTime].GetUTCDateTimeSingleValue(UTCDateTime.InitialDateTime);
             m_ServiceCloseTime = m_INIFile[c_ServiceCloseTime].GetUTCDateTimeSingleValue(UTCDateTime.InitialDateTime);
 
-            // Runs after every load, so the abort count may be cleared in memory without being
-            // marked dirty; Save will not write the zero unless AbortCount is set again.
+            // Runs after every load; a cleared abort count is marked dirty, so Save writes the zero.
             doResetAbort();
         }
 
@@ -222,7 +221,7 @@ namespace lorrevia.com.Bridge.Common
             {
                 return;
             }
-            m_AbortCount = 0;
+            AbortCount = 0;
         }
 
         // --- リフレッシュ ---
@@ -235,7 +234,8 @@ namespace lorrevia.com.Bridge.Common
                 // changes, stay as they are.
                 return false;
             }
-            // Reloading overwrites the fields directly and leaves the dirty flags as they were.
+            // Reloading overwrites the fields directly and leaves the dirty flags as they were,
+            // except for an abort count that the reload clears.
             doLoad();
             return true;
         }
@@ -279,10 +279,9 @@ namespace lorrevia.com.Bridge.Common
             // them set for the next attempt.
             m_INIFile.Save(BRGEnvironments.BridgeSystemCD);
 
-            // m_UpdatedResetAbortMinites is not reset here, so once set, ResetAbortMinites is
-            // written on every later Save.
             m_UpdatedMaximumRestartCount = false;
             m_UpdatedRestartWaitSeconds = false;
+            m_UpdatedResetAbortMinites = false;
             m_UpdatedIsRunning = false;
             m_UpdatedAbortCount = false;
             m_UpdatedLastStatus = false;

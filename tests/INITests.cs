@@ -94,6 +94,9 @@ namespace lorrevia.com.Bridge.Common.Tests
         {
             WriteINI(ININTServiceStatus.GetFileName("Reset"), "AbortCount=2", "ResetAbortMinites=10", "ServiceCloseTime=" + Stamp(DateTime.UtcNow.AddMinutes(-11)));
             Assert.Equal(0, new ININTServiceStatus("Reset").AbortCount);
+            // The cleared count reaches the file when the run is recorded
+            ININTServiceStatus.SetServiceComplete("Reset");
+            Assert.Equal(0, new ININTServiceStatus("Reset").AbortCount);
 
             WriteINI(ININTServiceStatus.GetFileName("Reset"), "AbortCount=2", "ResetAbortMinites=10", "ServiceCloseTime=" + Stamp(DateTime.UtcNow.AddMinutes(-5)));
             Assert.Equal(2, new ININTServiceStatus("Reset").AbortCount);
